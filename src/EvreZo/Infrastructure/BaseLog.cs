@@ -90,6 +90,7 @@ namespace EvreZo.Infrastructure
         {
             string fileName = System.DateTime.Now.Year.ToString() + "-" + System.DateTime.Now.Month.ToString() + "-" + System.DateTime.Now.Day.ToString() + "_" + user + ".txt";
             string filePath = path + fileName;
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
             if (createLog(filePath, initLog("Caldanix", user), false))
             {

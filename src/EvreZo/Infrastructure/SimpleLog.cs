@@ -83,13 +83,13 @@ namespace EvreZo.Infrastructure
         {
             try
             {
-                BaseLog.writeOperLog("Caldanix_System", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder), GetLogContent(content));
+                BaseLog.writeOperLog("Caldanix_System", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder + "/"), GetLogContent(content));
             }
             catch (Exception ex)
             {
                 try
                 {
-                    BaseLog.writeOperLog("Caldanix_System", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder), GetLogContent(content));
+                    BaseLog.writeOperLog("Caldanix_System", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder + "/"), GetLogContent(content));
                 }
                 catch (Exception)
                 {
@@ -105,13 +105,13 @@ namespace EvreZo.Infrastructure
         {
             try
             {
-                BaseLog.writeOperLog("Caldanix_Task", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder), GetLogContent(content));
+                BaseLog.writeOperLog("Caldanix_Task", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder + "/"), GetLogContent(content));
             }
             catch (Exception ex)
             {
                 try
                 {
-                    BaseLog.writeOperLog("Caldanix_Task", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder), GetLogContent(content));
+                    BaseLog.writeOperLog("Caldanix_Task", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder + "/"), GetLogContent(content));
                 }
                 catch (Exception)
                 {
@@ -127,13 +127,13 @@ namespace EvreZo.Infrastructure
         {
             try
             {
-                BaseLog.writeOperLog("Caldanix_UpdateCache", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder), GetLogContent(content));
+                BaseLog.writeOperLog("Caldanix_UpdateCache", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder + "/"), GetLogContent(content));
             }
             catch (Exception ex)
             {
                 try
                 {
-                    BaseLog.writeOperLog("Caldanix_UpdateCache", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder), GetLogContent(content));
+                    BaseLog.writeOperLog("Caldanix_UpdateCache", LogFile + (string.IsNullOrEmpty(subFolder) ? "" : "/" + subFolder + "/"), GetLogContent(content));
                 }
                 catch (Exception)
                 {
