@@ -7,7 +7,7 @@ namespace Updater.Tests
 {
     public class SimpleLogTests
     {
-        static string Daily(string folder, string name)
+        internal static string Daily(string folder, string name)
         {
             var now = DateTime.Now;
             return Path.Combine(folder, $"{now.Year}-{now.Month}-{now.Day}_{name}.txt");
@@ -77,8 +77,7 @@ namespace Updater.Tests
             BaseLog.writeOperLog("user", folder + "/", "one");
             BaseLog.writeOperLog("user", folder + "/", "two");
 
-            var now = DateTime.Now;
-            var lines = File.ReadAllLines(Path.Combine(folder, $"{now.Year}-{now.Month}-{now.Day}_user.txt"));
+            var lines = File.ReadAllLines(SimpleLogTests.Daily(folder, "user"));
             Assert.Equal(new[] { "================Caldanix==============***user***===", "one", "two" }, lines);
         }
 

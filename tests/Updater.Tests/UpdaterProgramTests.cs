@@ -32,11 +32,7 @@ namespace Updater.Tests
 
         string VideoUrlsLog => Path.Combine(folder, "VideoUrls.log");
 
-        string SystemLog()
-        {
-            var now = DateTime.Now;
-            return File.ReadAllText(Path.Combine(folder, "SimpleLog", $"{now.Year}-{now.Month}-{now.Day}_Caldanix_System.txt"));
-        }
+        string SystemLog() => File.ReadAllText(SimpleLogTests.Daily(Path.Combine(folder, "SimpleLog"), "Caldanix_System"));
 
         void RunUpdater(string zip)
         {
