@@ -51,6 +51,7 @@ namespace Updater
                         catch (Exception e)
                         {
                             EvreZo.Infrastructure.SimpleLog.WriteLog($" Updater  错误[{e.Message}]");
+                            Run();
 
 
                         }

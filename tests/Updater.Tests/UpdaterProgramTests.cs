@@ -72,16 +72,18 @@ namespace Updater.Tests
         }
 
         [Fact]
-        public void AZipThatIsNotAZipIsLoggedAndStartsNothing()
+        public void AZipThatIsNotAZipIsLoggedAndTheStoppedAppIsStartedAgain()
         {
             var zip = Path.Combine(folder, "broken.zip");
             File.WriteAllText(zip, "not a zip");
+            using var first = Process.Start(new ProcessStartInfo(Path.Combine(folder, "VideoUrls.exe")) { WorkingDirectory = folder });
+            Assert.True(WaitFor(() => File.Exists(VideoUrlsLog)));
 
             RunUpdater(zip);
 
+            Assert.True(first.WaitForExit(5000));
             Assert.Contains(" Updater  错误[", SystemLog());
-            Thread.Sleep(1000); // a started stand-in writes its line at once
-            Assert.False(File.Exists(VideoUrlsLog));
+            Assert.True(WaitFor(() => File.ReadAllLines(VideoUrlsLog).Length == 2));
         }
     }
 }
