@@ -42,10 +42,9 @@ namespace Updater
                     if (File.Exists(downloadsFile))
                     {
                         FastZip zp = new FastZip();
-                        string Password = null;
                         try
                         {
-                            zp.ExtractZip(downloadsFile, new FileInfo(downloadsFile).Directory.FullName, Password);
+                            zp.ExtractZip(downloadsFile, new FileInfo(downloadsFile).Directory.FullName, fileFilter: null);
                             Run();
                         }
                         catch (Exception e)
